@@ -6,7 +6,10 @@ namespace Dalrazo.EFGen
     {
         public static void ClearPrevLine()
         {
-            // Fails when the cursor is on the first row, because the target row becomes negative.
+            // Output sent to a file or a pipe has no cursor to move back (CursorTop is 0 there), so
+            // nothing is erased.
+            if (Console.IsOutputRedirected)
+                return;
             Console.SetCursorPosition(0, Console.CursorTop - 1);
             ClearLine();
         }

@@ -20,7 +20,7 @@ namespace Dalrazo.EFGen
         static void Main(string[] p_args)
         {
             var argumentos = Argumentos.Tratar(p_args
-                , Argumentos.String().Opcional().Valor("efgen.config.json").Descripcion("Fichero de configuracion.")
+                , Argumentos.String("c").Opcional().Valor("efgen.config.json").Descripcion("Fichero de configuracion.")
                 );
 
             // An empty value falls back to the settings file in the working directory.
@@ -172,11 +172,10 @@ namespace Dalrazo.EFGen
         /// </summary>
         private static void GeneraFichero(string p_ruta, string p_contenido)
         {
-            // Trailing CRLF pairs are removed because File.ReadAllLines drops them on reread.
-            // Without this, the rejoined body would hash differently and every file would look
-            // hand-edited. For example, "a\r\nb\r\n\r\n" becomes "a\r\nb".
-            while (p_contenido.EndsWith("\r\n"))
-                p_contenido = p_contenido.Remove(p_contenido.Length - 2);
+            // Trailing line breaks, CRLF or LF, are removed because File.ReadAllLines drops them on
+            // reread. Without this, the rejoined body would hash differently and every file would
+            // look hand-edited. For example, "a\r\nb\r\n\n" becomes "a\r\nb".
+            p_contenido = p_contenido.TrimEnd('\r', '\n');
 
             // Environment.NewLine is listed first so a CRLF pair is matched as a whole. Line
             // endings are unified to match how DebeRegenerarFichero rejoins the lines it reads.

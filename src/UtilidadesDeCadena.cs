@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 
@@ -31,6 +32,16 @@ namespace Dalrazo.EFGen
             // Case-insensitive so hashes written in uppercase hex still match.
             StringComparer comparer = StringComparer.OrdinalIgnoreCase;
             return comparer.Compare(hashOfInput, hash) == 0;
+        }
+
+        /// <summary>
+        /// Turns a database name into a C# name: "LINEAS_PEDIDO" and "lineas_pedido" both give
+        /// "LineasPedido".
+        /// </summary>
+        public static string ComoNombreDeClase(this string p_nombre)
+        {
+            return string.Concat(p_nombre.Split('_', StringSplitOptions.RemoveEmptyEntries)
+                .Select(p => char.ToUpperInvariant(p[0]) + p.Substring(1).ToLowerInvariant()));
         }
     }
 }

@@ -308,13 +308,6 @@ namespace Dalrazo.EFGen
                                 relacion.Nombre = relacionNombre;
                                 relacion.RestriccionDestino = restriccion;
                                 relacion.AccionDeEliminado = reader.GetString(reader.GetOrdinal("delete_rule"));
-                                // A relation is one-to-one when its columns match the primary key
-                                // or a unique index, compared by name regardless of order. With no
-                                // primary key the comparison yields null, which counts as true.
-                                // Columns are still empty at this point because the current row's
-                                // column is added below.
-                                relacion.UnoAUno = p_tabla.Clave?.Columnas.OrderBy(c => c.Nombre).SequenceEqual(relacion.Columnas.OrderBy(c => c.Nombre)) != false ||
-                                    p_tabla.Indices.Any(i => i.Unica && i.Columnas.OrderBy(c => c.Nombre).SequenceEqual(relacion.Columnas.OrderBy(c => c.Nombre)));
                                 relacion.RestriccionDestino.Tabla.RelacionesInversas.Add(relacion);
                             }
 
@@ -332,6 +325,14 @@ namespace Dalrazo.EFGen
                             }
                         }
                     }
+
+                    // A relation is one-to-one when its columns match the primary key or a unique
+                    // index, compared by name regardless of order. With no primary key the
+                    // comparison yields null, which counts as true. It is set once every row is
+                    // read, when the relation's columns are complete.
+                    foreach (Relacion relacion in p_tabla.Relaciones)
+                        relacion.UnoAUno = p_tabla.Clave?.Columnas.OrderBy(c => c.Nombre).SequenceEqual(relacion.Columnas.OrderBy(c => c.Nombre)) != false ||
+                            p_tabla.Indices.Any(i => i.Unica && i.Columnas.OrderBy(c => c.Nombre).SequenceEqual(relacion.Columnas.OrderBy(c => c.Nombre)));
                 }
                 catch (Exception e)
                 {

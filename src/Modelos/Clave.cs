@@ -1,0 +1,6 @@
+namespace Dalrazo.EFGen.Modelos
+{
+    public class Clave : Restriccion
+    {
+    }
+}

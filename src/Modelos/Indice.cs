@@ -1,0 +1,7 @@
+namespace Dalrazo.EFGen.Modelos
+{
+    public class Indice : Restriccion
+    {
+        public bool Unica { get; set; }
+    }
+}
