@@ -6,11 +6,11 @@
 set -e
 dir=$(dirname "$0")
 export PGOPTIONS="-c client_min_messages=warning"
-if ! command -v pg_ctlcluster >/dev/null; then
+if ! ls /usr/lib/postgresql/*/bin/postgres >/dev/null 2>&1; then
     apt-get update -qq
     DEBIAN_FRONTEND=noninteractive apt-get install -y -qq postgresql >/dev/null
 fi
-version=$(ls /usr/lib/postgresql | sort -n | tail -n 1)
+version=$(ls /usr/lib/postgresql/*/bin/postgres | sort -V | tail -n 1 | cut -d / -f 5)
 [ -d "/etc/postgresql/$version/main" ] || pg_createcluster "$version" main >/dev/null
 pg_ctlcluster "$version" main status >/dev/null || pg_ctlcluster "$version" main start
 
