@@ -38,7 +38,7 @@ namespace Dalrazo.EFGen
             {
                 scfgSerializedString = File.ReadAllText(rutaConfiguracion);
             }
-            catch (FileNotFoundException)
+            catch (Exception e) when (e is FileNotFoundException || e is DirectoryNotFoundException)
             {
                 Console.WriteLine($"\"{rutaConfiguracion}\" no existe.");
                 return;
@@ -64,7 +64,7 @@ namespace Dalrazo.EFGen
             {
                 Console.WriteLine("No se han indicado tablas para generar. Indica alguno en el archivo de configuración.");
             }
-            else if (string.IsNullOrEmpty(outputConfig.Contexto.NombreDeClase))
+            else if (string.IsNullOrEmpty(outputConfig.Contexto?.NombreDeClase))
             {
                 Console.WriteLine("No se han indicado un nombre de clase a generar para el contexto. Indícalo en el archivo de configuración.");
             }

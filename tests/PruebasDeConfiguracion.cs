@@ -10,13 +10,15 @@ namespace Dalrazo.EFGen.Tests
     {
         private readonly string directorio = Directory.CreateTempSubdirectory("efgen").FullName;
 
-        [Fact]
-        public void FicheroDeConfiguracionInexistente()
+        [Theory]
+        [InlineData("noexiste.json")]
+        [InlineData("nocarpeta/noexiste.json")]
+        public void FicheroDeConfiguracionInexistente(string p_fichero)
         {
-            var (codigo, salida) = Efgen.Ejecutar(directorio, "-c", "noexiste.json");
+            var (codigo, salida) = Efgen.Ejecutar(directorio, "-c", p_fichero);
 
             Assert.Equal(0, codigo);
-            Assert.Contains("\"noexiste.json\" no existe.", salida);
+            Assert.Contains($"\"{p_fichero}\" no existe.", salida);
         }
 
         [Fact]
@@ -30,10 +32,12 @@ namespace Dalrazo.EFGen.Tests
             Assert.Empty(Directory.GetFileSystemEntries(directorio, "*.cs", SearchOption.AllDirectories));
         }
 
-        [Fact]
-        public void SinNombreDeContextoNoGenera()
+        [Theory]
+        [InlineData("{ \"tablas\": [ \"t\" ], \"contexto\": { \"ruta\": \"salida\" } }")]
+        [InlineData("{ \"tablas\": [ \"t\" ] }")]
+        public void SinNombreDeContextoNoGenera(string p_configuracion)
         {
-            File.WriteAllText(Path.Combine(directorio, "c.json"), "{ \"tablas\": [ \"t\" ], \"contexto\": { \"ruta\": \"salida\" } }");
+            File.WriteAllText(Path.Combine(directorio, "c.json"), p_configuracion);
 
             var (_, salida) = Efgen.Ejecutar(directorio, "-c", "c.json");
 
