@@ -78,7 +78,7 @@ namespace Dalrazo.EFGen
                 // Short pause so each progress line is visible before it is erased.
                 Thread.Sleep(50);
                 // Erases the progress line just written, so the counter redraws in place.
-                Dalrazo.EFGen.ConsoleExtensions.ClearPrevLine();
+                ConsoleExtensions.ClearPrevLine();
             }
 
             // Relations are loaded in a second pass because they resolve keys and indexes of other
@@ -92,7 +92,7 @@ namespace Dalrazo.EFGen
                 n++;
 
                 Thread.Sleep(50);
-                Dalrazo.EFGen.ConsoleExtensions.ClearPrevLine();
+                ConsoleExtensions.ClearPrevLine();
             }
         }
 
@@ -295,7 +295,7 @@ namespace Dalrazo.EFGen
                                 {
                                     // Removes the progress line before printing the warning, which
                                     // keeps the warning visible.
-                                    Dalrazo.EFGen.ConsoleExtensions.ClearPrevLine();
+                                    ConsoleExtensions.ClearPrevLine();
                                     Console.WriteLine($"Relacion imposible: '{relacionNombre}' \t Falta tabla con restriccion: '{restriccionNombre}'");
                                     Console.WriteLine("");
                                     // Each later row of this relation repeats the lookup and
